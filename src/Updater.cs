@@ -1010,7 +1010,7 @@ namespace UpdaterClient
         private Uri GetPatchUri(string pathOrUrl, string trustedBaseHost)
         {
             Uri uri;
-            if (!Uri.TryCreate(pathOrUrl, UriKind.Absolute, out uri))
+            if (!Uri.TryCreate(pathOrUrl, UriKind.Absolute, out uri) || uri.IsFile)
                 uri = new Uri(new Uri(trustedBaseHost.TrimEnd('/') + "/"), pathOrUrl.TrimStart('/', '\\'));
             ValidatePatchUri(uri, trustedBaseHost);
             return uri;

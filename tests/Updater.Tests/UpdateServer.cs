@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace UpdaterClient.Tests
+{
+    // Starts the stand-in update server (stubs/update_server.py) once for the tests that need it.
+    public sealed class UpdateServer : IDisposable
+    {
+        private readonly string root = UpdaterRun.NewFolder();
+        private readonly Process process;
+
+        public UpdateServer()
+        {
+            string repository = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(repository, "stubs", "update_server.py")))
+                repository = Path.GetDirectoryName(repository.TrimEnd(Path.DirectorySeparatorChar));
+            process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(repository, "stubs", "update_server.py") + "\" \"" + root + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            string line = process.StandardOutput.ReadLine();
+            Assert.True(line != null && line.StartsWith("serving"), "The stand-in update server did not start.");
+        }
+
+        // Empties the served folder <root>/<name> and returns it.
+        public string Folder(string name)
+        {
+            string folder = Path.Combine(root, name);
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        // A new game folder, and a served file large enough that a check is still downloading when a test acts.
+        public string SlowCheckGame()
+        {
+            byte[] data = new byte[6 * 1024 * 1024];
+            new Random(1).NextBytes(data);
+            File.WriteAllBytes(Path.Combine(Folder("updater"), "big.dat"), data);
+            return UpdaterRun.NewFolder();
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+        }
+    }
+
+    [CollectionDefinition("update server")]
+    public class UpdateServerCollection : ICollectionFixture<UpdateServer>
+    {
+    }
+}
