@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -20,6 +21,8 @@ namespace UpdaterClient.Tests
                 Assert.True(UpdaterRun.Get<Button>(form, "startGameBtn").Enabled);
                 Assert.False(form.patchesButtonFakeDisabled);
                 Assert.StartsWith("v", UpdaterRun.Get<Label>(form, "versionLabel").Text);
+                ImageList checkBoxes = UpdaterRun.Get<ImageList>(form, "checkBoxImageList");
+                Assert.NotEqual(((Bitmap)checkBoxes.Images[0]).GetPixel(8, 8), ((Bitmap)checkBoxes.Images[1]).GetPixel(8, 8));
                 return true;
             });
 
