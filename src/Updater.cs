@@ -526,6 +526,9 @@ namespace UpdaterClient
         private void Updater_Shown(object sender, EventArgs e)
         {
             CloseButton.Refresh();
+            // Mono leaves the placeholder buttons button1 and button3 stacked above these
+            patchesBtn.BringToFront();
+            protectionButton.BringToFront();
 
             // Disable buttons
             DisableFullCheckButton();
