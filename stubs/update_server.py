@@ -6,7 +6,8 @@ Usage (as root): python3 stubs/update_server.py ROOT
 Each folder ROOT/<name> is served at https://contoso.example/files/<name>/ :
   patch.ini          one "md5|relative path|relative path.7z;" entry for each file in the folder,
                      made from the folder as it is at the time of the request
-  <relative path>.7z that file packed as LZMA with the 13-byte header the updater reads
+  <relative path>.7z that file packed as LZMA with the 13-byte header the updater reads; the path's
+                     case is ignored, as on a Windows server
 
 At start it makes (once) a local CA and a certificate for contoso.example, trusts the CA on this
 machine (update-ca-certificates, which Debian's ca-certificates-mono passes on to Mono), points
@@ -55,6 +56,15 @@ def setup():
     return cert, key
 
 
+def find(folder, relative):
+    """The file at relative path, its case ignored as on a Windows server ('System' finds 'system')."""
+    path = folder
+    for part in relative.split('/'):
+        names = {name.lower(): name for name in os.listdir(path)} if os.path.isdir(path) else {}
+        path = os.path.join(path, names.get(part.lower(), part))
+    return os.path.normpath(path)
+
+
 def manifest(folder):
     entries = []
     for directory, _, files in sorted(os.walk(folder)):
@@ -75,7 +85,7 @@ class Handler(http.server.BaseHTTPRequestHandler):
         body = None
         if len(parts) == 4 and parts[0] == '' and parts[1] == 'files':
             folder = os.path.normpath(os.path.join(self.root, parts[2]))
-            target = os.path.normpath(os.path.join(folder, parts[3][:-3]))
+            target = find(folder, parts[3][:-3])
             if os.path.dirname(folder) != self.root or not os.path.isdir(folder):
                 pass
             elif parts[3] == 'patch.ini':
