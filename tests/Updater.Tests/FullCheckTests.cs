@@ -15,6 +15,7 @@ namespace UpdaterClient.Tests
         public FullCheckTests(UpdateServer server)
         {
             this.server = server;
+            server.ForgetLanguage();
         }
 
         [Fact]

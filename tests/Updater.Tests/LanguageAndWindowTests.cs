@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -8,31 +7,14 @@ using Xunit;
 namespace UpdaterClient.Tests
 {
     [Collection("update server")]
-    public class LanguageAndWindowTests : IDisposable
+    public class LanguageAndWindowTests
     {
-        private const string KeyPath = @"Software\Contoso Online\Updater";
         private readonly UpdateServer server;
-        private readonly object savedLanguage;
 
         public LanguageAndWindowTests(UpdateServer server)
         {
             this.server = server;
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyPath))
-            {
-                savedLanguage = key.GetValue("Language");
-                key.DeleteValue("Language", false);
-            }
-        }
-
-        public void Dispose()
-        {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyPath))
-            {
-                if (savedLanguage == null)
-                    key.DeleteValue("Language", false);
-                else
-                    key.SetValue("Language", savedLanguage);
-            }
+            server.ForgetLanguage();
         }
 
         private static void Pick(Updater form, string language)
@@ -58,7 +40,7 @@ namespace UpdaterClient.Tests
                 Assert.Equal("PL", LanguageCode(form));
                 return true;
             });
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(KeyPath))
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(UpdateServer.LanguageKeyPath))
                 Assert.Equal("pl", key.GetValue("Language"));
 
             UpdaterRun.Run(game, form =>
@@ -97,7 +79,7 @@ namespace UpdaterClient.Tests
                 });
 
             Assert.Equal(new[] { "Stop the current update before switching language." }, run.Messages);
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(KeyPath))
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(UpdateServer.LanguageKeyPath))
                 Assert.Null(key.GetValue("Language"));
         }
 

@@ -1,18 +1,25 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 namespace UpdaterClient.Tests
 {
     // Starts the stand-in update server (stubs/update_server.py) once for the tests that need it.
+    // The saved language picks the update host: each test forgets it, and the user's is put back
+    // at the end.
     public sealed class UpdateServer : IDisposable
     {
+        public const string LanguageKeyPath = @"Software\Contoso Online\Updater";
         private readonly string root = UpdaterRun.NewFolder();
         private readonly Process process;
+        private readonly object savedLanguage;
 
         public UpdateServer()
         {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LanguageKeyPath))
+                savedLanguage = key.GetValue("Language");
             string repository = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(repository, "stubs", "update_server.py")))
                 repository = Path.GetDirectoryName(repository.TrimEnd(Path.DirectorySeparatorChar));
@@ -44,10 +51,22 @@ namespace UpdaterClient.Tests
             return UpdaterRun.NewFolder();
         }
 
+        public void ForgetLanguage()
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LanguageKeyPath))
+                key.DeleteValue("Language", false);
+        }
+
         public void Dispose()
         {
             process.Kill();
             process.WaitForExit();
+            ForgetLanguage();
+            if (savedLanguage != null)
+            {
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(LanguageKeyPath))
+                    key.SetValue("Language", savedLanguage);
+            }
         }
     }
 
