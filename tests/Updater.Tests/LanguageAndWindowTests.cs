@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -34,7 +36,7 @@ namespace UpdaterClient.Tests
             string game = UpdaterRun.NewFolder();
             UpdaterRun.Run(game, form =>
             {
-                System.Drawing.Image background = form.BackgroundImage;
+                Image background = form.BackgroundImage;
                 Pick(form, "Polski");
                 Assert.NotSame(background, form.BackgroundImage);
                 Assert.Equal("PL", LanguageCode(form));
@@ -58,7 +60,14 @@ namespace UpdaterClient.Tests
             string game = UpdaterRun.NewFolder();
 
             UpdaterRun.Run(game,
-                form => { Pick(form, "Chinese"); UpdaterRun.Click(form, "FullCheckButton"); return true; },
+                form =>
+                {
+                    Pick(form, "Chinese");
+                    Assert.Same(UpdaterRun.Get<Dictionary<string, Image>>(form, "localizedImages")["cn_full-check-enabled.png"],
+                        UpdaterRun.Get<Button>(form, "FullCheckButton").BackgroundImage);
+                    UpdaterRun.Click(form, "FullCheckButton");
+                    return true;
+                },
                 form => UpdaterRun.Status(form) == "All files are up to date. Have fun in game!");
 
             Assert.Equal("cn", File.ReadAllText(Path.Combine(game, "system", "l2.ini")));
