@@ -19,8 +19,7 @@ namespace UpdaterClient
 
         protected override void OnRenderImageMargin(ToolStripRenderEventArgs e)
         {
-            using (Brush brush = new SolidBrush(MenuBackColor))
-                e.Graphics.FillRectangle(brush, e.AffectedBounds);
+            OnRenderToolStripBackground(e);
         }
 
         protected override void OnRenderToolStripBorder(ToolStripRenderEventArgs e)
