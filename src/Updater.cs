@@ -1560,6 +1560,8 @@ namespace UpdaterClient
             for (int i = 0; i < patchesCheckBoxes.Count; i++)
             {
                 patchesPanel.Controls.Remove(patchesCheckBoxes[i]);
+                patchesCheckBoxes[i].Dispose();
+                patchesCheckBoxes[i].Font.Dispose();
             }
             patchesCheckBoxes.Clear();
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -81,13 +82,17 @@ namespace UpdaterClient.Tests
             UpdaterRun.Write(server.Folder("updater"), "System/Protection.dll", "new protection");
             string game = UpdaterRun.NewFolder();
             UpdaterRun.Write(game, "system/Protection.dll", "old protection");
+            UpdaterRun.Write(game, "patches/hd/files/data/textures.dat", "hd");
+            CheckBox patchBoxBefore = null;
 
             UpdaterRun.Run(game,
-                form => { UpdaterRun.Click(form, "protectionButton"); return true; },
+                form => { patchBoxBefore = UpdaterRun.Get<Panel>(form, "patchesPanel").Controls.OfType<CheckBox>().Single(); UpdaterRun.Click(form, "protectionButton"); return true; },
                 form => UpdaterRun.Status(form) == "Protection.dll updated");
 
             Assert.Equal("new protection", File.ReadAllText(Path.Combine(game, "system/Protection.dll")));
             Assert.False(File.Exists(Path.Combine(game, "system/Protection.dll.updater-backup")));
+            // The patch list is built anew afterwards; the check box it replaced is released.
+            Assert.True(patchBoxBefore.IsDisposed);
         }
     }
 }
