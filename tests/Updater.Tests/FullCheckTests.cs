@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -86,7 +85,7 @@ namespace UpdaterClient.Tests
             CheckBox patchBoxBefore = null;
 
             UpdaterRun.Run(game,
-                form => { patchBoxBefore = UpdaterRun.Get<Panel>(form, "patchesPanel").Controls.OfType<CheckBox>().Single(); UpdaterRun.Click(form, "protectionButton"); return true; },
+                form => { patchBoxBefore = PatchesTests.PatchBox(form, "hd"); UpdaterRun.Click(form, "protectionButton"); return true; },
                 form => UpdaterRun.Status(form) == "Protection.dll updated");
 
             Assert.Equal("new protection", File.ReadAllText(Path.Combine(game, "system/Protection.dll")));

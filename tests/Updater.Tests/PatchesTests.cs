@@ -7,7 +7,7 @@ namespace UpdaterClient.Tests
 {
     public class PatchesTests
     {
-        private static CheckBox PatchBox(Updater form, string name)
+        internal static CheckBox PatchBox(Updater form, string name)
         {
             return UpdaterRun.Get<Panel>(form, "patchesPanel").Controls.OfType<CheckBox>().Single(box => box.Text == name);
         }
