@@ -241,11 +241,11 @@ namespace UpdaterClient
             FullCheckButton.BackgroundImage = ThemeFullCheckEnabled;
             StopButton.BackgroundImage = ThemeStopEnabled;
             startGameBtn.BackgroundImage = startGameBtn.Enabled ? ThemeStartEnabled : ThemeStartDisabled;
-            button2.BackgroundImage = ThemeStartDisabled;
+            startGameDisabledButton.BackgroundImage = ThemeStartDisabled;
             patchesBtn.BackgroundImage = patchesButtonFakeDisabled ? ThemePatchesDisabled : ThemePatchesEnabled;
-            button1.BackgroundImage = ThemePatchesDisabled;
+            patchesDisabledButton.BackgroundImage = ThemePatchesDisabled;
             protectionButton.BackgroundImage = protectionButton.Enabled ? ThemeProtectionEnabled : ThemeProtectionDisabled;
-            button3.BackgroundImage = ThemeProtectionDisabled;
+            protectionDisabledButton.BackgroundImage = ThemeProtectionDisabled;
         }
         private Image GetButtonImage(string chineseResourceName, Image defaultImage)
         {
@@ -526,7 +526,7 @@ namespace UpdaterClient
         private void Updater_Shown(object sender, EventArgs e)
         {
             CloseButton.Refresh();
-            // Mono leaves the placeholder buttons button1 and button3 stacked above these
+            // Mono leaves patchesDisabledButton and protectionDisabledButton stacked above these
             patchesBtn.BringToFront();
             protectionButton.BringToFront();
 
@@ -1829,9 +1829,9 @@ namespace UpdaterClient
         private CustomScrollbar vScrollBar1;
         private Button protectionButton;
         private LinkLabel linkLabel8;
-        private Button button1;
-        private Button button2;
-        private Button button3;
+        private Button patchesDisabledButton;
+        private Button startGameDisabledButton;
+        private Button protectionDisabledButton;
         private void MoveDirectory(string source, string target, bool copy = false)
         {
             var stack = new Stack<Folders>();
@@ -1899,9 +1899,9 @@ namespace UpdaterClient
             this.vScrollBar1 = new CustomScrollbar();
             this.patchesBackground = new System.Windows.Forms.PictureBox();
             this.protectionButton = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
-            this.button2 = new System.Windows.Forms.Button();
-            this.button3 = new System.Windows.Forms.Button();
+            this.patchesDisabledButton = new System.Windows.Forms.Button();
+            this.startGameDisabledButton = new System.Windows.Forms.Button();
+            this.protectionDisabledButton = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.CloseButton)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.CurrentProgBar)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.TotalProgBar)).BeginInit();
@@ -2247,48 +2247,48 @@ namespace UpdaterClient
             this.protectionButton.UseVisualStyleBackColor = false;
             this.protectionButton.Click += new System.EventHandler(this.protectionButton_Click);
             // 
-            // button1
+            // patchesDisabledButton
             // 
-            this.button1.BackColor = System.Drawing.Color.Transparent;
-            this.button1.BackgroundImage = Resources.patches_disabled;
-            this.button1.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.button1.FlatAppearance.BorderSize = 0;
-            this.button1.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.button1.Location = new System.Drawing.Point(656, 395);
-            this.button1.Margin = new System.Windows.Forms.Padding(0);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(85, 19);
-            this.button1.TabIndex = 33;
-            this.button1.UseVisualStyleBackColor = false;
+            this.patchesDisabledButton.BackColor = System.Drawing.Color.Transparent;
+            this.patchesDisabledButton.BackgroundImage = Resources.patches_disabled;
+            this.patchesDisabledButton.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.patchesDisabledButton.FlatAppearance.BorderSize = 0;
+            this.patchesDisabledButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.patchesDisabledButton.Location = new System.Drawing.Point(656, 395);
+            this.patchesDisabledButton.Margin = new System.Windows.Forms.Padding(0);
+            this.patchesDisabledButton.Name = "patchesDisabledButton";
+            this.patchesDisabledButton.Size = new System.Drawing.Size(85, 19);
+            this.patchesDisabledButton.TabIndex = 33;
+            this.patchesDisabledButton.UseVisualStyleBackColor = false;
             // 
-            // button2
+            // startGameDisabledButton
             // 
-            this.button2.BackgroundImage = Resources.start_disabled;
-            this.button2.Cursor = System.Windows.Forms.Cursors.No;
-            this.button2.Enabled = false;
-            this.button2.FlatAppearance.BorderSize = 0;
-            this.button2.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.button2.Location = new System.Drawing.Point(565, 395);
-            this.button2.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(85, 19);
-            this.button2.TabIndex = 34;
-            this.button2.UseVisualStyleBackColor = true;
+            this.startGameDisabledButton.BackgroundImage = Resources.start_disabled;
+            this.startGameDisabledButton.Cursor = System.Windows.Forms.Cursors.No;
+            this.startGameDisabledButton.Enabled = false;
+            this.startGameDisabledButton.FlatAppearance.BorderSize = 0;
+            this.startGameDisabledButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.startGameDisabledButton.Location = new System.Drawing.Point(565, 395);
+            this.startGameDisabledButton.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
+            this.startGameDisabledButton.Name = "startGameDisabledButton";
+            this.startGameDisabledButton.Size = new System.Drawing.Size(85, 19);
+            this.startGameDisabledButton.TabIndex = 34;
+            this.startGameDisabledButton.UseVisualStyleBackColor = true;
             // 
-            // button3
+            // protectionDisabledButton
             // 
-            this.button3.BackColor = System.Drawing.Color.Transparent;
-            this.button3.BackgroundImage = Resources.Protection_disabled;
-            this.button3.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.button3.Enabled = false;
-            this.button3.FlatAppearance.BorderSize = 0;
-            this.button3.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.button3.Location = new System.Drawing.Point(656, 420);
-            this.button3.Margin = new System.Windows.Forms.Padding(0);
-            this.button3.Name = "button3";
-            this.button3.Size = new System.Drawing.Size(85, 19);
-            this.button3.TabIndex = 35;
-            this.button3.UseVisualStyleBackColor = false;
+            this.protectionDisabledButton.BackColor = System.Drawing.Color.Transparent;
+            this.protectionDisabledButton.BackgroundImage = Resources.Protection_disabled;
+            this.protectionDisabledButton.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.protectionDisabledButton.Enabled = false;
+            this.protectionDisabledButton.FlatAppearance.BorderSize = 0;
+            this.protectionDisabledButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.protectionDisabledButton.Location = new System.Drawing.Point(656, 420);
+            this.protectionDisabledButton.Margin = new System.Windows.Forms.Padding(0);
+            this.protectionDisabledButton.Name = "protectionDisabledButton";
+            this.protectionDisabledButton.Size = new System.Drawing.Size(85, 19);
+            this.protectionDisabledButton.TabIndex = 35;
+            this.protectionDisabledButton.UseVisualStyleBackColor = false;
             // 
             // Updater
             // 
@@ -2315,12 +2315,12 @@ namespace UpdaterClient
             this.Controls.Add(this.CurrentProgBar);
             this.Controls.Add(this.StatusLable);
             this.Controls.Add(this.CloseButton);
-            this.Controls.Add(this.button3);
+            this.Controls.Add(this.protectionDisabledButton);
             this.Controls.Add(this.startGameBtn);
-            this.Controls.Add(this.button2);
+            this.Controls.Add(this.startGameDisabledButton);
             this.Controls.Add(this.FullCheckButton);
             this.Controls.Add(this.StopButton);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.patchesDisabledButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
