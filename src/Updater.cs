@@ -914,7 +914,7 @@ namespace UpdaterClient
             clearDirectory(updatesDirectory);
         }
 
-        private void pictureBox1_Click(object sender, EventArgs e)
+        private void MinimizeButton_Click(object sender, EventArgs e)
         {
             this.WindowState = FormWindowState.Minimized;
         }
@@ -1813,7 +1813,7 @@ namespace UpdaterClient
         private PictureBox CurrentProgBar;
         private Label SpeedLable;
         private PictureBox TotalProgBar;
-        private PictureBox pictureBox1;
+        private PictureBox MinimizeButton;
         private PictureBox pictureBox2;
         private LinkLabel linkLabel1;
         private LinkLabel linkLabel2;
@@ -1883,7 +1883,7 @@ namespace UpdaterClient
             this.CurrentProgBar = new System.Windows.Forms.PictureBox();
             this.SpeedLable = new System.Windows.Forms.Label();
             this.TotalProgBar = new System.Windows.Forms.PictureBox();
-            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this.MinimizeButton = new System.Windows.Forms.PictureBox();
             this.pictureBox2 = new System.Windows.Forms.PictureBox();
             this.linkLabel1 = new System.Windows.Forms.LinkLabel();
             this.linkLabel2 = new System.Windows.Forms.LinkLabel();
@@ -1905,7 +1905,7 @@ namespace UpdaterClient
             ((System.ComponentModel.ISupportInitialize)(this.CloseButton)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.CurrentProgBar)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.TotalProgBar)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.MinimizeButton)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.patchesBackground)).BeginInit();
             this.SuspendLayout();
@@ -2008,22 +2008,22 @@ namespace UpdaterClient
             this.TotalProgBar.TabIndex = 11;
             this.TotalProgBar.TabStop = false;
             // 
-            // pictureBox1
+            // MinimizeButton
             // 
-            this.pictureBox1.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox1.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Center;
-            this.pictureBox1.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.pictureBox1.ErrorImage = Resources.closehov;
-            this.pictureBox1.Image = Resources.minihov;
-            this.pictureBox1.InitialImage = Resources.closehov;
-            this.pictureBox1.Location = new System.Drawing.Point(749, -4);
-            this.pictureBox1.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new System.Drawing.Size(25, 25);
-            this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
-            this.pictureBox1.TabIndex = 12;
-            this.pictureBox1.TabStop = false;
-            this.pictureBox1.Click += new System.EventHandler(this.pictureBox1_Click);
+            this.MinimizeButton.BackColor = System.Drawing.Color.Transparent;
+            this.MinimizeButton.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Center;
+            this.MinimizeButton.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.MinimizeButton.ErrorImage = Resources.closehov;
+            this.MinimizeButton.Image = Resources.minihov;
+            this.MinimizeButton.InitialImage = Resources.closehov;
+            this.MinimizeButton.Location = new System.Drawing.Point(749, -4);
+            this.MinimizeButton.Margin = new System.Windows.Forms.Padding(3, 4, 3, 4);
+            this.MinimizeButton.Name = "MinimizeButton";
+            this.MinimizeButton.Size = new System.Drawing.Size(25, 25);
+            this.MinimizeButton.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
+            this.MinimizeButton.TabIndex = 12;
+            this.MinimizeButton.TabStop = false;
+            this.MinimizeButton.Click += new System.EventHandler(this.MinimizeButton_Click);
             // 
             // pictureBox2
             // 
@@ -2309,7 +2309,7 @@ namespace UpdaterClient
             this.Controls.Add(this.linkLabel2);
             this.Controls.Add(this.linkLabel1);
             this.Controls.Add(this.pictureBox2);
-            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this.MinimizeButton);
             this.Controls.Add(this.TotalProgBar);
             this.Controls.Add(this.SpeedLable);
             this.Controls.Add(this.CurrentProgBar);
@@ -2335,7 +2335,7 @@ namespace UpdaterClient
             ((System.ComponentModel.ISupportInitialize)(this.CloseButton)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.CurrentProgBar)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.TotalProgBar)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.MinimizeButton)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.patchesBackground)).EndInit();
             this.ResumeLayout(false);
