@@ -253,11 +253,11 @@ namespace UpdaterClient
         }
         private void LoadLanguageImages()
         {
-            string[] backgroundFiles = new string[]
+            string[] languageCodes = new string[]
             {
                 "cn", "en", "es", "pl", "ru", "ua"
             };
-            foreach (string code in backgroundFiles)
+            foreach (string code in languageCodes)
             {
                 string fileName = "Background_" + code + ".jpg";
                 Image image = LoadEmbeddedImage(fileName);
@@ -1607,22 +1607,22 @@ namespace UpdaterClient
 
         private void patchCheckboxChanged(object sender, EventArgs e)
         {
-            CheckBox pr = (CheckBox)sender;
+            CheckBox patchCheckBox = (CheckBox)sender;
 
             // Remove non-numeric characters from name
             Regex rgx = new Regex("[^0-9]");
-            int index = int.Parse(rgx.Replace(pr.Name, ""));
+            int index = int.Parse(rgx.Replace(patchCheckBox.Name, ""));
             string patchName = patchesFound.Keys.ElementAt(index);
 
-            if (pr.Checked)
-                pr.ImageIndex = 1;
+            if (patchCheckBox.Checked)
+                patchCheckBox.ImageIndex = 1;
             else
-                pr.ImageIndex = 0;
+                patchCheckBox.ImageIndex = 0;
 
             // Update dictionary
-            patchesFound[patchName] = pr.Checked;
+            patchesFound[patchName] = patchCheckBox.Checked;
 
-            if (pr.Checked)
+            if (patchCheckBox.Checked)
                 MoveDirectory(patchesDirectory + Path.DirectorySeparatorChar + patchName + Path.DirectorySeparatorChar + "files", currentDirectory, true);
             else
                 MoveDirectory(patchesDirectory + Path.DirectorySeparatorChar + patchName + Path.DirectorySeparatorChar + "orig", currentDirectory, true);
