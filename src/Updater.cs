@@ -1578,7 +1578,7 @@ namespace UpdaterClient
                 patchCheckBox.FlatAppearance.CheckedBackColor = System.Drawing.Color.Transparent;
                 patchCheckBox.FlatAppearance.BorderSize = 0;
                 patchCheckBox.Font = new Font("Gulim", 8.25f);
-                patchCheckBox.ForeColor = Color.FromArgb(255, 255, 255, 255);
+                patchCheckBox.ForeColor = Color.White;
                 patchCheckBox.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
                 patchCheckBox.ImageList = this.checkBoxImageList;
                 patchCheckBox.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
